@@ -163,14 +163,13 @@ public static class DataManager
         int previousLevel = m_playData != null ? SystemData.ClampPlayableLevel(m_playData.level) : 1;
 
         m_playData = new PlayData(null);
-        // Listeners get the new object before the kept level is copied in, so at that moment it
-        // shows level 1.
-        m_onPlayDataReplaced?.Invoke(m_playData);
 
         if (keepLevel)
         {
             m_playData.level = previousLevel;
         }
+
+        m_onPlayDataReplaced?.Invoke(m_playData);
 
         if (save)
         {

@@ -1,0 +1,9 @@
+namespace ZalroFen
+{
+    /// <summary>
+    /// アチーブメントのマスター
+    /// </summary>
+    public class AchievementMasters : MasterBase
+    {
+    }
+}
