@@ -38,7 +38,7 @@ namespace CriWare
 
     public class CriAtomSource : MonoBehaviour
     {
-        public enum Status { Stop, Prep, Playing, PlayEnd, Error }
+        public enum Status { Stop, Prep, Playing }
 
         /// <summary>Every play, as "cue sheet/cue name".</summary>
         public static readonly List<string> played = new();

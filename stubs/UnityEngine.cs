@@ -26,6 +26,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
+            if (obj == null) return;
             if (obj is GameObject go) go.DestroyAll();
             else if (obj is Component c) c.gameObject.Remove(c);
         }
@@ -298,7 +299,7 @@ namespace UnityEngine
     public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
     public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {

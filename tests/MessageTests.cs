@@ -37,6 +37,9 @@ public class MessageTests : SceneTest
         var speaker = Speaker();
         speaker.Init();
         Assert.False(window.activeSelf);
+        speaker.Speak("No voice");
+        Assert.True(EngineLoop.RunUntil(() => text.text == "No voice"));
+        Assert.Empty(CriAtomSource.played);
 
         speaker.SetVoice(TypewriterSeVoiceProfile.VoiceActor.Player);
         speaker.Speak("Hi!");
