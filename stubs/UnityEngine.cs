@@ -44,11 +44,10 @@ namespace UnityEngine
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy => !destroyed && activeSelf && (parent == null || parent.activeInHierarchy);
 
-        public GameObject(string name = "GameObject", params Type[] components)
+        public GameObject(string name = "GameObject")
         {
             this.name = name;
             AddComponent(typeof(Transform));
-            foreach (var type in components) AddComponent(type);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -108,8 +107,11 @@ namespace UnityEngine
 
         internal void Remove(Component c)
         {
-            if (c is MonoBehaviour m) m.Sleep();
-            if (c is MonoBehaviour { awoken: true } d) d.Send("OnDestroy");
+            if (c is MonoBehaviour m)
+            {
+                m.Sleep();
+                if (m.awoken) m.Send("OnDestroy");
+            }
             c.destroyed = true;
             components.Remove(c);
         }
