@@ -17,7 +17,7 @@ public class DataTests : SceneTest
         DataManager.PlayData.level = 3;
         DataManager.SavePlayData();
         // Back to default settings in memory, so the level survives only if the settings load first.
-        Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+        Application.persistentDataPath = Path.Combine(folder, "other");
         DataManager.LoadSystemData();
         Application.persistentDataPath = folder;
 
