@@ -24,8 +24,7 @@ namespace Cysharp.Threading.Tasks
             public bool IsCompleted => task.IsCompleted;
             public void GetResult() => task.GetAwaiter().GetResult();
             public void OnCompleted(Action continuation) => UnsafeOnCompleted(continuation);
-            public void UnsafeOnCompleted(Action continuation) =>
-                task.ContinueWith(_ => EngineLoop.Run(continuation), TaskContinuationOptions.ExecuteSynchronously);
+            public void UnsafeOnCompleted(Action continuation) => EngineLoop.RunAfter(task, continuation);
         }
 
         /// <summary>Completes in the next frame; a cancelled token makes the await throw.</summary>
@@ -65,8 +64,7 @@ namespace Cysharp.Threading.Tasks
             public bool IsCompleted => task.IsCompleted;
             public T GetResult() => task.GetAwaiter().GetResult();
             public void OnCompleted(Action continuation) => UnsafeOnCompleted(continuation);
-            public void UnsafeOnCompleted(Action continuation) =>
-                task.ContinueWith(_ => EngineLoop.Run(continuation), TaskContinuationOptions.ExecuteSynchronously);
+            public void UnsafeOnCompleted(Action continuation) => EngineLoop.RunAfter(task, continuation);
         }
     }
 

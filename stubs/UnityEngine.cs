@@ -216,11 +216,13 @@ namespace UnityEngine
 
         public override void Post(SendOrPostCallback d, object state) => waiting.Enqueue((d, state));
 
-        internal static void Run(Action continuation)
-        {
-            if (Current == Context) continuation();
-            else Context.Post(_ => continuation(), null);
-        }
+        // Runs the continuation once the task completes: at once inside a frame, else in the next frame.
+        internal static void RunAfter(System.Threading.Tasks.Task task, Action continuation) =>
+            task.ContinueWith(_ =>
+            {
+                if (Current == Context) continuation();
+                else Context.Post(_ => continuation(), null);
+            }, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
 
         public static void RunFrame()
         {
