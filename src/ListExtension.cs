@@ -35,7 +35,7 @@ public static class ListExtension
             var current = list[i];
 
             // Uses UnityEngine.Random, so results follow Random.InitState seeding.
-            var random = Random.Range(0, list.Count);
+            var random = Random.Range(i, list.Count);
             list[i] = list[random];
             list[random] = current;
         }

@@ -78,5 +78,17 @@ public class ExtensionTests : SceneTest
 
         list.Shuffle();
         Assert.Equal(Enumerable.Range(0, 10), list.OrderBy(x => x));
+
+        // Each of the six orders of three items comes up about as often as the others.
+        var counts = new Dictionary<string, int>();
+        for (var i = 0; i < 60000; i++)
+        {
+            var three = new List<int> { 0, 1, 2 };
+            three.Shuffle();
+            var key = string.Concat(three);
+            counts[key] = counts.GetValueOrDefault(key) + 1;
+        }
+        Assert.Equal(6, counts.Count);
+        Assert.All(counts.Values, count => Assert.InRange(count, 9500, 10500));
     }
 }
