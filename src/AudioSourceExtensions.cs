@@ -8,11 +8,11 @@ public static class AudioSourceExtensions
     /// <param name="audioSource"></param>
     /// <param name="audioClip"></param>
     /// <param name="volume"></param>
-    public static void Play(this AudioSource AudioSource, AudioClip audioClip = null, float volume = 1.0f)
+    public static void Play(this AudioSource audioSource, AudioClip audioClip = null, float volume = 1.0f)
     {
         // A null clip keeps the current clip; volume is clamped to 0..1, e.g. 1.5 plays at 1.
-        if( audioClip != null ) AudioSource.clip = audioClip;
-        AudioSource.volume = Mathf.Clamp01(volume);
-        AudioSource.Play();
+        if( audioClip != null ) audioSource.clip = audioClip;
+        audioSource.volume = Mathf.Clamp01(volume);
+        audioSource.Play();
     }
 }
