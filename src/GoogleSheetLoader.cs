@@ -71,8 +71,6 @@ public static class GoogleSheetLoader
         foreach (var kv in headerArr)
             headers.Add(kv.Value);
 
-        var headerArray = headers.ToArray();
-
         // データ行
         var rows = new List<string[]>();
         for (int i = 1; i < values.Count; i++)
@@ -87,6 +85,6 @@ public static class GoogleSheetLoader
             rows.Add(row);
         }
 
-        return new SheetData(headerArray, rows);
+        return new SheetData(headers.ToArray(), rows);
     }
 }

@@ -16,8 +16,7 @@ namespace ZalroFen
         /// </summary>
         public void Init()
         {
-            float value = DataManager.SystemData.m_bgmVolume;
-            m_soundVolumeSlider.value = value;
+            m_soundVolumeSlider.value = DataManager.SystemData.m_bgmVolume;
 
             SoundManager.UpdateVolume();
         }
